@@ -5,6 +5,8 @@ using InflaState.Data;
 using InflaState.Component;
 using UnityEngine.UI;
 using System.Linq;
+using FormingSet = InflaState.Data.FormingSet;
+using Page = InflaState.Data.Page;
 
 /// <summary>
 /// Phase 3 view: pick one or two stored states, derive the inflate and deflate steps between them,

@@ -9,13 +9,13 @@ namespace InflaState.Component
     /// </summary>
     public class AnimationSet : MonoBehaviour
     {
-        public FormingSet formingSetInfo;
+        public Data.FormingSet formingSetInfo;
         public int animationSetIndex;
 
         public Text animationSetNameText;
         public Text selectedIndexText;
 
-        public void SetFormingSetInfo(FormingSet formingSetInfo, int animationSetIndex)
+        public void SetFormingSetInfo(Data.FormingSet formingSetInfo, int animationSetIndex)
         {
             this.formingSetInfo = formingSetInfo;
             Rename(animationSetIndex);
