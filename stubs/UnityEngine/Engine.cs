@@ -275,7 +275,7 @@ namespace UnityEngine
             {
                 foreach(FieldInfo field in t.GetFields(InstanceMembers))
                 {
-                    if((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized
+                    if((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute))
                         && !field.IsInitOnly && IsSerializable(field.FieldType))
                     {
                         fields.Add(field);
