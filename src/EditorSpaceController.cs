@@ -139,13 +139,12 @@ public class EditorSpaceController : Singleton<EditorSpaceController>
         components.Clear();
     }
 
-    public void HighlightComponents(bool isHighlight, int start = 0, int count = 0)
+    public void HighlightComponents(bool isHighlight, int start = 0, int count = -1)
     {
-        // A negative count means every part from start onward runs to components.Count, which goes
-        // past the end when start is above 0. The default count of 0 changes nothing.
+        // A negative count, the default, means every part from start on, up to the last part.
         if(count < 0)
         {
-            count = components.Count;
+            count = components.Count - start;
         }
         for(int j = start; j < start+count; j++)
         {

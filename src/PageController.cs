@@ -82,6 +82,19 @@ public class PageController : Singleton<PageController>
 
     public void DeletePage(int pageIndex)
     {
+        // The editor always has a page open, so the only page is kept.
+        if(pages.Count == 1) return;
+        EditorManager.singleton.workspace.pages.RemoveAt(pageIndex);
+        EditorManager.singleton.SaveWorkspaceData();
+        // Each button holds the index it was added with, so the list is built again.
+        pageRoot.Clear();
+        pages.Clear();
+        foreach(InflaState.Data.Page pageInfo in EditorManager.singleton.workspace.pages)
+        {
+            AddPage(pageInfo);
+        }
+        currentPageIndex = -1;
+        OpenPage(System.Math.Min(pageIndex, pages.Count - 1));
     }
 
     public void MergePage()
