@@ -177,7 +177,8 @@ public class Phase2Controller : Singleton<Phase2Controller>
             }
         }
 
-        // A duplicate set is not added. The user is shown the index of the set it matches.
+        // A duplicate set is not added. The user is shown the set it matches, numbered from 1 as the
+        // list shows it.
         if (isNewFormingSet)
         {
             formingSetIndex = pageInfo.pageInfo.formingSets.Count;
@@ -186,7 +187,7 @@ public class Phase2Controller : Singleton<Phase2Controller>
         else
         {
             Debug.Log("[Phase2Controller::AddFormingSetProcess] Same with " + formingSetIndex);
-            warningText.SetText("This state is same with state " + formingSetIndex);
+            warningText.SetText("This state is same with state " + (formingSetIndex + 1));
             warningText.gameObject.SetActive(true);
         }
 

@@ -12,11 +12,6 @@ public class Phase1Tests : SceneTest
         get { return EditorSpaceController.singleton; }
     }
 
-    static Material MaterialOf(Part part)
-    {
-        return part.transform.Find("Model").GetChild(0).GetComponent<MeshRenderer>().material;
-    }
-
     /// <summary>
     /// Restarts from Workspace.json and gives the last part's world pose as rebuilt.
     /// </summary>
@@ -39,7 +34,7 @@ public class Phase1Tests : SceneTest
     [Fact]
     public void AddsAPartOnAFace()
     {
-        Start(WorkspaceOf(CubeWithBar("page")));
+        Start(WorkspaceOf(Tower("page", 1)));
         Text info = Space.selectNewComponentUI.transform.Find("ComponentInfo").GetComponent<Text>();
 
         Run("click AddComponent", "point face,2", "key Mouse0", "point face,2 0.1 0 0.2", "key Mouse0", "key D");
@@ -87,7 +82,7 @@ public class Phase1Tests : SceneTest
     [Fact]
     public void ConfirmIsOffWhileThePartOverlapsAnother()
     {
-        Start(WorkspaceOf(CubeWithBar("page")));
+        Start(WorkspaceOf(Tower("page", 1)));
         Button confirm = Phase1Controller.singleton.confirmBtn;
 
         Run("click AddComponent", "point face,3", "key Mouse0", "point face,3 0 0 1", "key Mouse0", "key D", "key Return",
@@ -104,7 +99,7 @@ public class Phase1Tests : SceneTest
     [Fact]
     public void CancelUndoesTheRunAtAnyStage()
     {
-        Start(WorkspaceOf(CubeWithBar("page")));
+        Start(WorkspaceOf(Tower("page", 1)));
         Phase1Controller phase1 = Phase1Controller.singleton;
 
         Run("click AddComponent", "click Cancel");
@@ -130,7 +125,7 @@ public class Phase1Tests : SceneTest
     [Fact]
     public void RemoveLastDropsThePartAndTheStatesThatHeldIt()
     {
-        Start(WorkspaceOf(CubeWithBar("page", new[] { 0, 1 }, new[] { 0 })));
+        Start(WorkspaceOf(Tower("page", 1, new[] { 0, 1 }, new[] { 0 })));
 
         Run("click RemoveLast");
 
@@ -146,9 +141,7 @@ public class Phase1Tests : SceneTest
     [Fact]
     public void DeletePageOpensThePageNowAtItsIndexAndKeepsTheLastPage()
     {
-        Page single = CubeWithBar("second");
-        single.layout.components.RemoveAt(1);
-        Start(WorkspaceOf(CubeWithBar("first"), single, CubeWithBar("third")));
+        Start(WorkspaceOf(Tower("first", 1), Tower("second", 0), Tower("third", 1)));
         PageController pages = PageController.singleton;
 
         Run("click Page(Clone) 1", "click DeletePage");

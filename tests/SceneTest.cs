@@ -33,23 +33,33 @@ public abstract class SceneTest : IDisposable
     }
 
     /// <summary>
-    /// A page of a cube with a bar lying on its top face, and the given states.
+    /// A page of a cube with bars stacked on its top face, each lying on the one before, and the
+    /// given states.
     /// </summary>
-    protected static Page CubeWithBar(string name, params int[][] states)
+    protected static Page Tower(string name, int bars, params int[][] states)
     {
         Page page = new Page();
         page.name = name;
         page.layout.components.Add(new InflaState.Data.Component());
-        page.layout.components.Add(new InflaState.Data.Component());
-        page.layout.components[0].next = new Connection { type = "face", id = 2, normal = new Vector3(0f, 1f, 0f), faceVectorFromCenter = new Vector3(0f, 0.5f, 0f) };
-        page.layout.components[1].id = 1;
-        page.layout.components[1].previous = new Connection { type = "face", id = 3, normal = new Vector3(0f, -1f, 0f), faceVectorFromCenter = new Vector3(0f, -0.25f, 0f) };
+        for(int i = 1; i <= bars; i++)
+        {
+            float top = i == 1 ? 0.5f : 0.25f;
+            page.layout.components[i - 1].next = new Connection { type = "face", id = 2, normal = new Vector3(0f, 1f, 0f), faceVectorFromCenter = new Vector3(0f, top, 0f) };
+            page.layout.components.Add(new InflaState.Data.Component());
+            page.layout.components[i].id = 1;
+            page.layout.components[i].previous = new Connection { type = "face", id = 3, normal = new Vector3(0f, -1f, 0f), faceVectorFromCenter = new Vector3(0f, -0.25f, 0f) };
+        }
         foreach(int[] state in states)
         {
             page.formingSets.Add(new FormingSet());
             page.formingSets[page.formingSets.Count - 1].componentIndices.AddRange(state);
         }
         return page;
+    }
+
+    protected static Material MaterialOf(InflaState.Component.Component part)
+    {
+        return part.transform.Find("Model").GetChild(0).GetComponent<MeshRenderer>().material;
     }
 
     protected static Workspace WorkspaceOf(params Page[] pages)

@@ -27,7 +27,7 @@ public class StartTests : SceneTest
     [Fact]
     public void StartsFromASavedWorkspace()
     {
-        Start(WorkspaceOf(CubeWithBar("first"), CubeWithBar("second")));
+        Start(WorkspaceOf(Tower("first", 1), Tower("second", 1)));
 
         Assert.Equal(new[] { "first", "second" }, PageController.singleton.pages.Select(page => page.pageNameText.text));
         Assert.Equal(2, Space.components.Count);
@@ -55,7 +55,7 @@ public class StartTests : SceneTest
     [Fact]
     public void AddPageSavesListsAndOpensItAndPageButtonsOpenTheirPages()
     {
-        Start(WorkspaceOf(CubeWithBar("first")));
+        Start(WorkspaceOf(Tower("first", 1)));
 
         Run("click AddPage");
         Assert.Equal(2, Saved().pages.Count);
