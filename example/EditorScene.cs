@@ -119,30 +119,24 @@ public static class EditorScene
         MakeButton("DeleteState", phase2.transform, phase2.DeleteFormingSet);
         phase2.formingSetListRoot = Child("StateList", phase2.transform).transform;
         phase2.warningText = MakeWarning("StateWarning", phase2.transform);
-        GameObject statePrefab = Child("State", prefabs.transform);
-        FormingSet formingSet = statePrefab.AddComponent<FormingSet>();
-        statePrefab.AddComponent<Button>().onClick.AddListener(formingSet.OnClick);
-        formingSet.formingSetNameText = Add<Text>("Text", statePrefab.transform);
-        phase2.formingSetPrefab = statePrefab;
+        FormingSet formingSet = MakeListItem<FormingSet>("State", prefabs.transform, item => item.OnClick);
+        formingSet.formingSetNameText = Add<Text>("Text", formingSet.transform);
+        phase2.formingSetPrefab = formingSet.gameObject;
 
         phase3.pageMask = pageMask;
         phase3.animationSetListRoot = Child("AnimationStateList", phase3.transform).transform;
-        GameObject animationSetPrefab = Child("AnimationState", prefabs.transform);
-        AnimationSet animationSet = animationSetPrefab.AddComponent<AnimationSet>();
-        animationSetPrefab.AddComponent<Button>().onClick.AddListener(animationSet.OnClick);
-        animationSet.animationSetNameText = Add<Text>("Name", animationSetPrefab.transform);
-        animationSet.selectedIndexText = Add<Text>("Order", animationSetPrefab.transform);
-        phase3.animationSetPrefab = animationSetPrefab;
+        AnimationSet animationSet = MakeListItem<AnimationSet>("AnimationState", prefabs.transform, item => item.OnClick);
+        animationSet.animationSetNameText = Add<Text>("Name", animationSet.transform);
+        animationSet.selectedIndexText = Add<Text>("Order", animationSet.transform);
+        phase3.animationSetPrefab = animationSet.gameObject;
         phase3.moreDetailUI = Child("MoreDetail", phase3.transform, false);
         phase3.moreDetailStartStateText = Add<Text>("StartState", phase3.moreDetailUI.transform);
         phase3.moreDetailEndStateText = Add<Text>("EndState", phase3.moreDetailUI.transform);
         phase3.stepsViewRoot = Child("Steps", phase3.moreDetailUI.transform).transform;
-        GameObject stepPrefab = Child("Step", prefabs.transform);
-        StepBtn stepBtn = stepPrefab.AddComponent<StepBtn>();
-        stepPrefab.AddComponent<Button>().onClick.AddListener(stepBtn.OnClick);
-        stepBtn.stepText = Add<Text>("StepText", stepPrefab.transform);
-        stepBtn.setText = Add<Text>("SetText", stepPrefab.transform);
-        phase3.stepBtnPrefab = stepPrefab;
+        StepBtn stepBtn = MakeListItem<StepBtn>("Step", prefabs.transform, item => item.OnClick);
+        stepBtn.stepText = Add<Text>("StepText", stepBtn.transform);
+        stepBtn.setText = Add<Text>("SetText", stepBtn.transform);
+        phase3.stepBtnPrefab = stepBtn.gameObject;
         phase3.spacingPrefab = Child("Spacing", prefabs.transform);
         phase3.stepDetailPrefab = Add<Text>("StepDetail", prefabs.transform).gameObject;
         MakeButton("Play", phase3.transform, phase3.AnimationPlay);
@@ -255,6 +249,16 @@ public static class EditorScene
         Add<Text>("Text", button.transform).text = name;
         if(onClick != null) button.onClick.AddListener(onClick);
         return button;
+    }
+
+    /// <summary>
+    /// A list item prefab: a Button that calls its own item's OnClick.
+    /// </summary>
+    static T MakeListItem<T>(string name, Transform prefabs, Func<T, UnityAction> onClick) where T : UnityEngine.Component, new()
+    {
+        T item = Add<T>(name, prefabs);
+        item.gameObject.AddComponent<Button>().onClick.AddListener(onClick(item));
+        return item;
     }
 
     static WarningText MakeWarning(string name, Transform parent)

@@ -45,15 +45,13 @@ public static class Program
                 for(int i = 0; i < Number(words, 1, 1); i++) Engine.RunFrame();
                 return true;
             case "click":
-                Button button = Find(words, output)?.GetComponent<Button>();
-                if(button == null) output.WriteLine("no active button " + Word(words, 1));
-                else if(button.interactable) button.onClick.Invoke();
+                Button button = Find<Button>(words, output);
+                if(button != null && button.interactable) button.onClick.Invoke();
                 Engine.RunFrame();
                 return true;
             case "type":
-                InputField field = Find(words, output, false)?.GetComponent<InputField>();
-                if(field == null) output.WriteLine("no active input field " + Word(words, 1));
-                else field.text = string.Join(" ", words, 2, words.Length - 2);
+                InputField field = Find<InputField>(words, output, false);
+                if(field != null) field.text = string.Join(" ", words, 2, words.Length - 2);
                 return true;
             case "key":
             case "down":
@@ -76,12 +74,13 @@ public static class Program
                 return true;
             case "scroll":
                 Input.mouseScrollDelta = new Vector2(0f, Number(words, 1, 0));
+                Engine.RunFrame();
                 return true;
             case "point":
                 // The index may be left out before the point.
                 int at = words.Length == 5 ? 2 : 3;
-                GameObject target = Find(words, output, at == 3);
-                if(target != null) Physics.PointAt(target.transform, new Vector3(Number(words, at, 0), Number(words, at + 1, 0), Number(words, at + 2, 0)));
+                Transform target = Find<Transform>(words, output, at == 3);
+                if(target != null) Physics.PointAt(target, new Vector3(Number(words, at, 0), Number(words, at + 1, 0), Number(words, at + 2, 0)));
                 return true;
             case "show":
                 foreach(GameObject root in Engine.RootObjects())
@@ -90,8 +89,8 @@ public static class Program
                 }
                 if(words.Length > 1)
                 {
-                    GameObject shown = Find(words, output, false);
-                    if(shown != null) Show(shown.transform, 0, output);
+                    Transform shown = Find<Transform>(words, output, false);
+                    if(shown != null) Show(shown, 0, output);
                 }
                 return true;
             default:
@@ -111,22 +110,23 @@ public static class Program
     }
 
     /// <summary>
-    /// The I-th active object (from 0, in hierarchy order) named by the word after the command.
+    /// The I-th T (from 0, in hierarchy order) on an active object named by the word after the
+    /// command.
     /// </summary>
-    static GameObject Find(string[] words, TextWriter output, bool hasIndex = true)
+    static T Find<T>(string[] words, TextWriter output, bool hasIndex = true) where T : UnityEngine.Component
     {
-        List<GameObject> found = new List<GameObject>();
+        List<T> found = new List<T>();
         foreach(GameObject root in Engine.RootObjects()) Collect(root.transform, Word(words, 1), found);
         int which = hasIndex ? (int)Number(words, 2, 0) : 0;
         if(which < found.Count) return found[which];
-        output.WriteLine("no active object " + Word(words, 1) + (which > 0 ? " " + which : ""));
+        output.WriteLine("no active " + typeof(T).Name + " " + Word(words, 1) + (which > 0 ? " " + which : ""));
         return null;
     }
 
-    static void Collect(Transform transform, string name, List<GameObject> found)
+    static void Collect<T>(Transform transform, string name, List<T> found) where T : UnityEngine.Component
     {
         if(!transform.gameObject.activeSelf) return;
-        if(transform.name == name) found.Add(transform.gameObject);
+        if(transform.name == name && transform.GetComponent<T>() != null) found.Add(transform.GetComponent<T>());
         foreach(Transform child in transform) Collect(child, name, found);
     }
 

@@ -161,5 +161,18 @@ public class CoreTests : IDisposable
 
         Assert.Equal(new[] { 0f, 0.25f, 0.5f }, ticks);
         Assert.True(ended);
+        Assert.False(Timer.StartTimer(0f, ticks.Add, () => ended = false).MoveNext());
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void ASecondSingletonDestroysItselfAndLeavesTheFirst()
+    {
+        ComponentManager first = new GameObject("first").AddComponent<ComponentManager>();
+        ComponentManager second = new GameObject("second").AddComponent<ComponentManager>();
+        Engine.RunFrame();
+
+        Assert.Same(first, ComponentManager.singleton);
+        Assert.True(second == null);
     }
 }

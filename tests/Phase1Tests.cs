@@ -178,9 +178,9 @@ public class Phase1Tests : SceneTest
         Assert.Equal(85f, camera.coordinateModelX.localEulerAngles.x, 2);
         Assert.Equal(330f, camera.coordinateModelY.localEulerAngles.y, 2);
 
-        Run("scroll 1000", "frames 1");
+        Run("scroll 1000");
         Assert.Equal(-1f, camera.zoomTarget.localPosition.z);
-        Run("scroll -1000", "frames 1");
+        Run("scroll -1000");
         Assert.Equal(-15f, camera.zoomTarget.localPosition.z);
     }
 }

@@ -38,6 +38,22 @@ public class StartTests : SceneTest
     }
 
     [Fact]
+    public void AnEmptyFileOpensNoPageAndAFirstPartWithAPreviousConnectionStopsTheBuild()
+    {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Workspace.json"), "");
+        Start();
+        Assert.Empty(PageController.singleton.pages);
+        Assert.Empty(Space.components);
+
+        Engine.Unload();
+        Page page = Tower("page", 1);
+        page.layout.components[0].previous.type = "face";
+        Start(WorkspaceOf(page));
+        Assert.Single(Space.components);
+        Assert.Null(Space.components[0].transform.parent);
+    }
+
+    [Fact]
     public void PhaseButtonsSwitchPanelsAndTurnOffAtTheEnds()
     {
         Start();
