@@ -58,8 +58,9 @@ public static class EditorScene
         placeholder.vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f) };
         placeholder.normals = new[] { new Vector3(0f, 0f, -1f), new Vector3(0f, 0f, -1f), new Vector3(0f, 0f, -1f) };
         placeholder.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f) };
-        Add<MeshFilter>("GetNormal", root).mesh = placeholder;
-        root.Find("GetNormal").gameObject.AddComponent<GetNormal>();
+        GameObject getNormal = Child("GetNormal", root);
+        getNormal.AddComponent<MeshFilter>().mesh = placeholder;
+        getNormal.AddComponent<GetNormal>();
 
         Transform canvas = Child("Canvas", root).transform;
         GameObject fullMask = Child("FullMask", canvas, false);
@@ -104,12 +105,12 @@ public static class EditorScene
         phase1.confirmBtn = MakeButton("Confirm", phase1.transform, phase1.Comfirm);
         phase1.cancelBtn = MakeButton("Cancel", phase1.transform, phase1.Cancel);
         phase1.removeTheLastComponentBtn = MakeButton("RemoveLast", phase1.transform, phase1.RemoveTheLastComponent);
-        phase1.SelectConnectingRegion1Text = Add<Text>("SelectConnectingRegion1", phase1.transform);
-        phase1.SelectConnectingPoint1Text = Add<Text>("SelectConnectingPoint1", phase1.transform);
-        phase1.SelectNewComponentText = Add<Text>("SelectNewComponent", phase1.transform);
-        phase1.SelectConnectingRegion2Text = Add<Text>("SelectConnectingRegion2", phase1.transform);
-        phase1.SelectConnectingPoint2Text = Add<Text>("SelectConnectingPoint2", phase1.transform);
-        phase1.SetOrientationText = Add<Text>("SetOrientation", phase1.transform);
+        phase1.SelectConnectingRegion1Text = MakeLabel("SelectConnectingRegion1", phase1.transform);
+        phase1.SelectConnectingPoint1Text = MakeLabel("SelectConnectingPoint1", phase1.transform);
+        phase1.SelectNewComponentText = MakeLabel("SelectNewComponent", phase1.transform);
+        phase1.SelectConnectingRegion2Text = MakeLabel("SelectConnectingRegion2", phase1.transform);
+        phase1.SelectConnectingPoint2Text = MakeLabel("SelectConnectingPoint2", phase1.transform);
+        phase1.SetOrientationText = MakeLabel("SetOrientation", phase1.transform);
 
         phase2.pageMask = pageMask;
         phase2.addFormingSetMask = Child("AddStateMask", canvas, false);
@@ -241,6 +242,13 @@ public static class EditorScene
     static T Add<T>(string name, Transform parent) where T : UnityEngine.Component, new()
     {
         return Child(name, parent).AddComponent<T>();
+    }
+
+    static Text MakeLabel(string name, Transform parent)
+    {
+        Text label = Add<Text>(name, parent);
+        label.text = name;
+        return label;
     }
 
     static Button MakeButton(string name, Transform parent, UnityAction onClick)
