@@ -83,11 +83,11 @@ public static class Program
                 if(target != null) Physics.PointAt(target, new Vector3(Number(words, at, 0), Number(words, at + 1, 0), Number(words, at + 2, 0)));
                 return true;
             case "show":
-                foreach(GameObject root in Engine.RootObjects())
+                if(words.Length == 1)
                 {
-                    if(words.Length == 1) Show(root.transform, 0, output);
+                    foreach(GameObject root in Engine.RootObjects()) Show(root.transform, 0, output);
                 }
-                if(words.Length > 1)
+                else
                 {
                     Transform shown = Find<Transform>(words, output, false);
                     if(shown != null) Show(shown, 0, output);
@@ -115,19 +115,11 @@ public static class Program
     /// </summary>
     static T Find<T>(string[] words, TextWriter output, bool hasIndex = true) where T : UnityEngine.Component
     {
-        List<T> found = new List<T>();
-        foreach(GameObject root in Engine.RootObjects()) Collect(root.transform, Word(words, 1), found);
+        List<T> found = Engine.ActiveComponents<T>().FindAll(component => component.name == Word(words, 1));
         int which = hasIndex ? (int)Number(words, 2, 0) : 0;
         if(which < found.Count) return found[which];
         output.WriteLine("no active " + typeof(T).Name + " " + Word(words, 1) + (which > 0 ? " " + which : ""));
         return null;
-    }
-
-    static void Collect<T>(Transform transform, string name, List<T> found) where T : UnityEngine.Component
-    {
-        if(!transform.gameObject.activeSelf) return;
-        if(transform.name == name && transform.GetComponent<T>() != null) found.Add(transform.GetComponent<T>());
-        foreach(Transform child in transform) Collect(child, name, found);
     }
 
     static void Show(Transform transform, int depth, TextWriter output)

@@ -30,8 +30,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             frameCount++;
-            List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-            foreach(Transform root in roots.ToArray()) CollectLive(root, behaviours);
+            List<MonoBehaviour> behaviours = ActiveComponents<MonoBehaviour>();
 
             foreach(MonoBehaviour behaviour in behaviours)
             {
@@ -78,14 +77,24 @@ namespace UnityEngine
             Physics.PointAt(null, new Vector3());
         }
 
-        static void CollectLive(Transform transform, List<MonoBehaviour> behaviours)
+        /// <summary>
+        /// The components of type T on objects active in the hierarchy, in hierarchy order.
+        /// </summary>
+        public static List<T> ActiveComponents<T>() where T : Component
+        {
+            List<T> found = new List<T>();
+            foreach(Transform root in roots.ToArray()) Collect(root, found);
+            return found;
+        }
+
+        static void Collect<T>(Transform transform, List<T> found) where T : Component
         {
             if(!transform.gameObject.activeSelf) return;
             foreach(Component component in transform.gameObject.components)
             {
-                if(component is MonoBehaviour behaviour) behaviours.Add(behaviour);
+                if(component is T match) found.Add(match);
             }
-            foreach(Transform child in transform.children) CollectLive(child, behaviours);
+            foreach(Transform child in transform.children) Collect(child, found);
         }
 
         static bool IsLive(MonoBehaviour behaviour)
