@@ -52,7 +52,7 @@ public static class EditorScene
         coordinateController.rotateYTarget = Child("RotateYTarget", coordinateController.rotateXTarget).transform;
         coordinateController.zoomTarget = Child("ZoomTarget", coordinateController.rotateYTarget).transform;
         coordinateController.zoomTarget.localPosition = new Vector3(0f, 0f, -10f);
-        Add<Camera>("Camera", coordinateController.zoomTarget);
+        Add<Camera>("Camera", coordinateController.zoomTarget).transform.localPosition = Vector3.zero;
 
         Mesh placeholder = new Mesh();
         placeholder.vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f) };

@@ -2,8 +2,10 @@ using UnityEngine;
 
 public class CoordinateController : Singleton<CoordinateController>
 {
-    public float panSpeed = 0.5f;
-    public float rotateSpeed = 30f;
+    // Pan and rotate speeds are per pixel of mouse movement, so the camera moves as far at any frame
+    // rate; these are the speeds it had at 60 frames a second.
+    public float panSpeed = 0.5f / 60f;
+    public float rotateSpeed = 30f / 60f;
     public float zoomSpeed = 1f;
 
     public KeyCode panKeyCode = KeyCode.Space;
@@ -40,18 +42,18 @@ public class CoordinateController : Singleton<CoordinateController>
             // after the pan and rotate steps.
             var mouseDelta = Input.mousePosition - lastMousePosition;
             panTarget.position -= 
-                (Camera.main.transform.right * mouseDelta.x + Camera.main.transform.up * mouseDelta.y) * Time.deltaTime * panSpeed;
+                (Camera.main.transform.right * mouseDelta.x + Camera.main.transform.up * mouseDelta.y) * panSpeed;
         }
         if(Input.GetKey(KeyCode.Mouse1))
         {
             var mouseDelta = Input.mousePosition - lastMousePosition;
 
             var temp = rotateXTarget.eulerAngles;
-            temp.y += mouseDelta.x * Time.deltaTime * rotateSpeed;
+            temp.y += mouseDelta.x * rotateSpeed;
             rotateXTarget.eulerAngles = temp;
 
             temp = rotateYTarget.eulerAngles;
-            temp.x -= mouseDelta.y * Time.deltaTime * rotateSpeed;
+            temp.x -= mouseDelta.y * rotateSpeed;
             // Pitch is clamped to stay 5 degrees short of straight up or down. eulerAngles gives 0
             // to 360, so 85 to 180 is past looking down and 180 to 275 is past looking up, which
             // means -85 is stored as 275.

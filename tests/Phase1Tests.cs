@@ -47,6 +47,8 @@ public class Phase1Tests : SceneTest
         AssertNear(new Vector3(0.1f, 1.12f, 0.2f), plate.transform.position);
         AssertNear(new Vector3(0f, -1f, 0f), plate.GetConnectingRegion("face", 3).up);
         Assert.Equal("Cube", MaterialOf(Space.components[0]).name);
+        Space.HighlightComponents(true, 1);
+        Assert.Equal(("Cube", "Transparent"), (MaterialOf(Space.components[0]).name, MaterialOf(plate).name));
         Connection next = Saved().pages[0].layout.components[1].next;
         Assert.Equal(("face", 2), (next.type, next.id));
         AssertNear(new Vector3(0f, 1f, 0f), next.normal);
