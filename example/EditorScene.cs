@@ -52,7 +52,7 @@ public static class EditorScene
         coordinateController.rotateYTarget = Child("RotateYTarget", coordinateController.rotateXTarget).transform;
         coordinateController.zoomTarget = Child("ZoomTarget", coordinateController.rotateYTarget).transform;
         coordinateController.zoomTarget.localPosition = new Vector3(0f, 0f, -10f);
-        Add<Camera>("Camera", coordinateController.zoomTarget).transform.localPosition = Vector3.zero;
+        Add<Camera>("Camera", coordinateController.zoomTarget);
 
         Mesh placeholder = new Mesh();
         placeholder.vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f) };
@@ -235,6 +235,8 @@ public static class EditorScene
     {
         GameObject gameObject = new GameObject(name);
         gameObject.transform.parent = parent;
+        // As in a scene file, the object sits at its parent's origin, wherever the parent is.
+        gameObject.transform.localPosition = Vector3.zero;
         gameObject.SetActive(active);
         return gameObject;
     }
