@@ -40,7 +40,7 @@ public static class EditorScene
         editorSpaceController.editorSpace = Child("EditorSpace", root).transform;
         editorSpaceController.selectNewComponentSpace = Child("SelectNewComponentSpace", root, false).transform;
         GameObject cursor = Child("Cursor", root, false);
-        cursor.AddComponent<NewBehaviourScript>();
+        cursor.AddComponent<OverlappingLogger>();
         BoxCollider cursorCollider = cursor.AddComponent<BoxCollider>();
         cursorCollider.size = new Vector3(0.05f, 0.05f, 0.05f);
         cursorCollider.isTrigger = true;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Same per-step overlap check as OverlappingChecker, with each contact logged.
 /// </summary>
-public class NewBehaviourScript : MonoBehaviour
+public class OverlappingLogger : MonoBehaviour
 {
     List<Collider> colliders;
     public bool isNoOverlapping = true;
