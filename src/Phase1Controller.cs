@@ -569,31 +569,31 @@ public class Phase1Controller : Singleton<Phase1Controller>
     {
         // Always the last part, because each part hangs from the one before it through the
         // markers.
-        int newComponentIndex = EditorSpaceController.singleton.components.Count - 1;
-        Transform component = EditorSpaceController.singleton.components[newComponentIndex].transform;
+        int lastComponentIndex = EditorSpaceController.singleton.components.Count - 1;
+        Transform component = EditorSpaceController.singleton.components[lastComponentIndex].transform;
 
-        EditorSpaceController.singleton.components.RemoveAt(newComponentIndex);
+        EditorSpaceController.singleton.components.RemoveAt(lastComponentIndex);
 
         // The part's grandparent is marker1, which sits under the previous part. Destroying it
         // removes both markers and the part and leaves the chain below intact.
         Destroy(component.parent.parent.gameObject);
 
-        InflaState.Component.Page pageInfo = PageController.singleton.GetCurrentPage();
-        JsonLayout layout = pageInfo.pageInfo.layout;
+        InflaState.Component.Page page = PageController.singleton.GetCurrentPage();
+        JsonLayout layout = page.pageInfo.layout;
 
-        layout.components.RemoveAt(newComponentIndex);
+        layout.components.RemoveAt(lastComponentIndex);
         // The new last part no longer links forward, so its next link is reset to an empty
         // connection.
         layout.components[layout.components.Count - 1].next = new JsonConnection();
 
-        List<InflaState.Data.FormingSet> formingSets = pageInfo.pageInfo.formingSets;
+        List<InflaState.Data.FormingSet> formingSets = page.pageInfo.formingSets;
         List<int> formingSetIndices = new List<int>();
 
         for (int i = 0; i < formingSets.Count; ++i)
         {
             // Any forming set that included the removed part is dropped completely, not just
             // trimmed.
-            if (formingSets[i].componentIndices.Contains(newComponentIndex))
+            if (formingSets[i].componentIndices.Contains(lastComponentIndex))
             {
                 formingSetIndices.Add(i);
             }

@@ -148,13 +148,13 @@ public class Phase2Controller : Singleton<Phase2Controller>
         // of the order they were clicked in. This relies on the stored sets being sorted too.
         formingSetInfo.componentIndices.Sort();
 
-        InflaState.Component.Page pageInfo = PageController.singleton.GetCurrentPage();
+        InflaState.Component.Page page = PageController.singleton.GetCurrentPage();
         int formingSetIndex = -1;
         bool isNewFormingSet = true;
 
-        for (int i = 0; i < pageInfo.pageInfo.formingSets.Count; ++i)
+        for (int i = 0; i < page.pageInfo.formingSets.Count; ++i)
         {
-            JsonFormingSet previousFormingSetInfo = pageInfo.pageInfo.formingSets[i];
+            JsonFormingSet previousFormingSetInfo = page.pageInfo.formingSets[i];
 
             if (previousFormingSetInfo.componentIndices.Count == formingSetInfo.componentIndices.Count)
             {
@@ -181,8 +181,8 @@ public class Phase2Controller : Singleton<Phase2Controller>
         // list shows it.
         if (isNewFormingSet)
         {
-            formingSetIndex = pageInfo.pageInfo.formingSets.Count;
-            pageInfo.pageInfo.formingSets.Add(formingSetInfo);
+            formingSetIndex = page.pageInfo.formingSets.Count;
+            page.pageInfo.formingSets.Add(formingSetInfo);
         }
         else
         {
@@ -254,12 +254,12 @@ public class Phase2Controller : Singleton<Phase2Controller>
 
         EditorSpaceController.singleton.ResetMaterialOfComponents();
 
-        InflaState.Component.Page pageInfo = PageController.singleton.GetCurrentPage();
+        InflaState.Component.Page page = PageController.singleton.GetCurrentPage();
         // The set is removed by its stored index, so those indices must match their list
         // positions. The renumbering below restores that.
         int formingSetIndex = clickedFormingSet.GetComponent<InflaState.Component.FormingSet>().formingSetIndex;
 
-        pageInfo.pageInfo.formingSets.RemoveAt(formingSetIndex);
+        page.pageInfo.formingSets.RemoveAt(formingSetIndex);
 
         EditorManager.singleton.SaveWorkspaceData();
 

@@ -477,7 +477,7 @@ public class Phase3Controller : Singleton<Phase3Controller>
     protected override void Awake()
     {
         base.Awake();
-        List<List<int>> originalFormingSet = new List<List<int>>();
+        List<List<int>> order = new List<List<int>>();
 
         FormingSet t1 = new FormingSet();
         FormingSet t2 = new FormingSet();
@@ -492,8 +492,8 @@ public class Phase3Controller : Singleton<Phase3Controller>
         t2.componentIndices.Add(4);
         t2.componentIndices.Add(5);
 
-        originalFormingSet = InflationOrder(t1, t2);
-        Debug.Log(ConvertListOfListToString(originalFormingSet));
+        order = InflationOrder(t1, t2);
+        Debug.Log(ConvertListOfListToString(order));
 
         t1.componentIndices = new List<int>();
         t2.componentIndices = new List<int>();
@@ -502,8 +502,8 @@ public class Phase3Controller : Singleton<Phase3Controller>
         t2.componentIndices.Add(4);
         t2.componentIndices.Add(5);
 
-        originalFormingSet = InflationOrder(t1, t2);
-        Debug.Log(ConvertListOfListToString(originalFormingSet));
+        order = InflationOrder(t1, t2);
+        Debug.Log(ConvertListOfListToString(order));
     }
 
     public string ConvertListOfListToString<T>(List<List<T>> list)

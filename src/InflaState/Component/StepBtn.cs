@@ -57,19 +57,19 @@ namespace InflaState.Component
         }
         private void AddDetail(ref int siblingIndex, string stepDetail, int stepDetailIndex) // siblingIndex은 새로운 배열자체의 index / stepDetail은 내용 / stepDeatailIndex는 2단계 설명일 때 3-1이런 반복되는 index
         {
-            Transform texture = Instantiate(Singleton<Phase3Controller>.singleton.stepDetailPrefab, Singleton<Phase3Controller>.singleton.stepsViewRoot).transform; // 2단계 설명 프리팹 자체를 부모 transform으로 넣어주고, 스택뷰의 하위 객체로 만들어줌
-            details.Add(texture); // 배열 맨 뒤에 추가
+            Transform detail = Instantiate(Singleton<Phase3Controller>.singleton.stepDetailPrefab, Singleton<Phase3Controller>.singleton.stepsViewRoot).transform; // 2단계 설명 프리팹 자체를 부모 transform으로 넣어주고, 스택뷰의 하위 객체로 만들어줌
+            details.Add(detail); // 배열 맨 뒤에 추가
             // Every new row is placed one past the previous one, keeping rows in insertion order
             // below the button.
-            texture.SetSiblingIndex(siblingIndex + 1); // siblingIndex + 1(기존 새로운 배열의 index) 해당하는 배열로 이동
+            detail.SetSiblingIndex(siblingIndex + 1); // siblingIndex + 1(기존 새로운 배열의 index) 해당하는 배열로 이동
             siblingIndex++; // 새로운 배열자체의 index +1
-            texture.GetComponent<Text>().text = $"  Step {stepIndex}-{stepDetailIndex + 1}: {stepDetail}"; // 세부설명
+            detail.GetComponent<Text>().text = $"  Step {stepIndex}-{stepDetailIndex + 1}: {stepDetail}"; // 세부설명
         }
         private void AddSpacing(ref int siblingIndex) // siblingIndex은 새로운 배열자체의 index
         {
-            Transform texture = Instantiate(Singleton<Phase3Controller>.singleton.spacingPrefab, Singleton<Phase3Controller>.singleton.stepsViewRoot).transform;
-            details.Add(texture);
-            texture.SetSiblingIndex(siblingIndex + 1);
+            Transform spacing = Instantiate(Singleton<Phase3Controller>.singleton.spacingPrefab, Singleton<Phase3Controller>.singleton.stepsViewRoot).transform;
+            details.Add(spacing);
+            spacing.SetSiblingIndex(siblingIndex + 1);
             siblingIndex++;
         }
     }
