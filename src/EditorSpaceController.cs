@@ -65,7 +65,7 @@ public class EditorSpaceController : Singleton<EditorSpaceController>
                 // The j-1 lookup assumes that no earlier part was skipped.
                 var previousComponent = components[j-1].transform;
                 var previousComponentToNext = layout.components[j-1].next;
-                var previousComponentConnectingRegion = previousComponent.GetComponent<Component>().GetConnectingRegion(
+                var previousComponentConnectingRegion = components[j-1].GetConnectingRegion(
                                                         previousComponentToNext.type, previousComponentToNext.id);
                 var previousConnectingPoint = new ConnectingPoint();
                 if(previousComponentToNext.type == "face")
@@ -84,37 +84,36 @@ public class EditorSpaceController : Singleton<EditorSpaceController>
                 else
                 {
                     previousConnectingPoint.position = previousComponent.InverseTransformPoint(
-                        previousComponentConnectingRegion.transform.position);
+                        previousComponentConnectingRegion.position);
                 }
                 previousConnectingPoint.direction = previousComponentToNext.normal;
 
                 var previousConnectingPointObject = new GameObject("Connecting Point");
-                previousConnectingPointObject.transform.parent = previousComponent.transform;
+                previousConnectingPointObject.transform.parent = previousComponent;
                 previousConnectingPointObject.transform.localPosition = previousConnectingPoint.position;
                 previousConnectingPointObject.transform.up = previousComponent.TransformDirection(previousConnectingPoint.direction);
 
-                var component = layout.components[j];
-                var componentConnectingRegion = components[j].GetComponent<Component>().GetConnectingRegion(
-                                                component.previous.type, component.previous.id);
+                var componentConnectingRegion = components[j].GetConnectingRegion(
+                                                componentData.previous.type, componentData.previous.id);
                 var currentConnectingPoint = new ConnectingPoint();
-                if(component.previous.type == "face")
+                if(componentData.previous.type == "face")
                 {
-                    currentConnectingPoint.position = component.previous.faceVectorFromCenter;
+                    currentConnectingPoint.position = componentData.previous.faceVectorFromCenter;
                 }
-                else if(component.previous.type == "edge")
+                else if(componentData.previous.type == "edge")
                 {
                     currentConnectingPoint.position = instance.InverseTransformPoint(
-                        componentConnectingRegion.TransformPoint(new Vector3(0,0,component.previous.edgeRange)));
+                        componentConnectingRegion.TransformPoint(new Vector3(0,0,componentData.previous.edgeRange)));
                 }
                 else
                 {
                     currentConnectingPoint.position = instance.InverseTransformPoint(
-                        componentConnectingRegion.transform.position);
+                        componentConnectingRegion.position);
                 }
-                currentConnectingPoint.direction = component.previous.normal;
+                currentConnectingPoint.direction = componentData.previous.normal;
 
                 var currentConnectingPointObject = new GameObject("Connecting Point");
-                currentConnectingPointObject.transform.parent = instance.transform;
+                currentConnectingPointObject.transform.parent = instance;
                 currentConnectingPointObject.transform.localPosition = currentConnectingPoint.position;
                 currentConnectingPointObject.transform.up = instance.TransformDirection(currentConnectingPoint.direction);
 
@@ -122,7 +121,7 @@ public class EditorSpaceController : Singleton<EditorSpaceController>
                 // point, which hangs off the previous part's point. The connection then drives its
                 // placement.
                 currentConnectingPointObject.transform.parent = previousConnectingPointObject.transform;
-                instance.transform.parent = currentConnectingPointObject.transform;
+                instance.parent = currentConnectingPointObject.transform;
                 // A 0.01 gap along the shared normal, with a 180 degree flip about z so the two
                 // points face each other, plus yaw set by the orientation.
                 currentConnectingPointObject.transform.localPosition = new Vector3(0,0.01f,0);

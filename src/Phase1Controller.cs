@@ -218,8 +218,8 @@ public class Phase1Controller : Singleton<Phase1Controller>
         }
         else
         {
-            firstConnection.normal = firstComponent.InverseTransformDirection(firstConnectingRegion.transform.up);
-            firstConnectingPointInfo.position = firstComponent.InverseTransformPoint(firstConnectingRegion.transform.position);
+            firstConnection.normal = firstComponent.InverseTransformDirection(firstConnectingRegion.up);
+            firstConnectingPointInfo.position = firstComponent.InverseTransformPoint(firstConnectingRegion.position);
         }
 
         firstConnectingPointInfo.direction = firstConnection.normal;
@@ -227,7 +227,7 @@ public class Phase1Controller : Singleton<Phase1Controller>
         EndOfAddComponentStage(endOfStageActionCount);
 
         GameObject connectingPoint1 = new GameObject("Connecting Point");
-        connectingPoint1.transform.parent = firstComponent.transform;
+        connectingPoint1.transform.parent = firstComponent;
         connectingPoint1.transform.localPosition = firstConnectingPointInfo.position;
         connectingPoint1.transform.up = firstComponent.TransformDirection(firstConnectingPointInfo.direction);
 
@@ -380,8 +380,8 @@ public class Phase1Controller : Singleton<Phase1Controller>
         }
         else
         {
-            secondConnection.normal = secondComponent.InverseTransformDirection(secondConnectingRegion.transform.up);
-            secondConnectingPointInfo.position = secondComponent.InverseTransformPoint(secondConnectingRegion.transform.position);
+            secondConnection.normal = secondComponent.InverseTransformDirection(secondConnectingRegion.up);
+            secondConnectingPointInfo.position = secondComponent.InverseTransformPoint(secondConnectingRegion.position);
         }
 
         secondConnectingPointInfo.direction = secondConnection.normal;
@@ -391,7 +391,7 @@ public class Phase1Controller : Singleton<Phase1Controller>
         // The second marker is built in the second part's local space first, so its pose relative
         // to that part is right before it is reparented.
         GameObject connectingPoint2 = new GameObject("Connecting Point");
-        connectingPoint2.transform.parent = secondComponent.transform;
+        connectingPoint2.transform.parent = secondComponent;
         connectingPoint2.transform.localPosition = secondConnectingPointInfo.position;
         connectingPoint2.transform.up = secondComponent.TransformDirection(secondConnectingPointInfo.direction);
 
@@ -399,7 +399,7 @@ public class Phase1Controller : Singleton<Phase1Controller>
         // moves the new part with its chosen point kept on it. Reparenting does not move the
         // objects in world space.
         connectingPoint2.transform.parent = connectingPoint1.transform;
-        secondComponent.transform.parent = connectingPoint2.transform;
+        secondComponent.parent = connectingPoint2.transform;
 
         // marker2 sits 0.01 above marker1 and is turned 180 degrees about z, so the two up
         // directions face each other and the parts meet at their points without sitting exactly on

@@ -257,7 +257,7 @@ public class Phase2Controller : Singleton<Phase2Controller>
         InflaState.Component.Page page = PageController.singleton.GetCurrentPage();
         // The set is removed by its stored index, so those indices must match their list
         // positions. The renumbering below restores that.
-        int formingSetIndex = clickedFormingSet.GetComponent<InflaState.Component.FormingSet>().formingSetIndex;
+        int formingSetIndex = clickedFormingSet.formingSetIndex;
 
         page.pageInfo.formingSets.RemoveAt(formingSetIndex);
 

@@ -477,17 +477,15 @@ public class Phase3Controller : Singleton<Phase3Controller>
     protected override void Awake()
     {
         base.Awake();
-        List<List<int>> order = new List<List<int>>();
+        List<List<int>> order;
 
         FormingSet t1 = new FormingSet();
         FormingSet t2 = new FormingSet();
 
-        t1.componentIndices = new List<int>();
         t1.componentIndices.Add(1);
         t1.componentIndices.Add(2);
         t1.componentIndices.Add(3);
 
-        t2.componentIndices = new List<int>();
         t2.componentIndices.Add(2);
         t2.componentIndices.Add(4);
         t2.componentIndices.Add(5);
