@@ -63,9 +63,9 @@ public class Phase3Controller : Singleton<Phase3Controller>
         animationMaterials = new List<Material>();
         for(int i = 0; i < Singleton<EditorSpaceController>.singleton.components.Count; i++)
         {
-            Material temp = new Material(animationMaterialTemplate);
-            temp.color = animationColorMin;
-            animationMaterials.Add(temp);
+            Material material = new Material(animationMaterialTemplate);
+            material.color = animationColorMin;
+            animationMaterials.Add(material);
         }
 
         Debug.Log(animationMaterials.Count);
